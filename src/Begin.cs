@@ -1,0 +1,53 @@
+using UnityEngine;
+using System.IO;
+
+public class Begin : MonoBehaviour
+{
+    public string path = "scene/Update_Scene.assetbundle";
+	// Use this for initialization
+	void Start ()
+    {
+        LoadSceneUpdate();
+	}
+    /// <summary>
+    /// 加载场景
+    /// </summary>
+    void LoadSceneUpdate()
+    {
+        var wwwInstance1 = GetWWWByPath(path);
+        if (null == wwwInstance1)
+        {
+            // Strips the extension for Resources.Load, e.g. "scene/Update_Scene.assetbundle"
+            // becomes "scene/Update_Scene". A path without '.' makes LastIndexOf return -1 and
+            // Remove throw.
+            string resPath = path.Remove(path.LastIndexOf('.'));
+            wwwInstance1 = Resources.Load(resPath);
+        }
+
+        UnityEngine.GameObject.Instantiate(wwwInstance1);
+
+        GameObject.Destroy(this.gameObject);//删除Begin节点
+    }
+
+    string GetPersistPath(string path)
+    {
+        // Only the file name is kept, so the downloaded copy sits flat in the storage folder.
+        return FileUtlis.GetStoragePath() + "/"+Path.GetFileName(path);
+    }
+
+    public UnityEngine.Object GetWWWByPath(string path)
+    {
+        string pathPersist = GetPersistPath(path);
+        if (File.Exists(pathPersist))
+        {   
+            UnityEngine.Object asset = null;
+            byte[] buffValue = File.ReadAllBytes(pathPersist);
+            AssetBundle wwwInstance = AssetBundle.LoadFromMemory(buffValue);//加载资源
+            asset = wwwInstance.mainAsset;
+            // Unload(false) frees the bundle but keeps the loaded mainAsset alive for the caller.
+            wwwInstance.Unload(false);
+            return asset;
+        }
+        return null;
+    }
+}
