@@ -19,10 +19,10 @@ public sealed class Device
     public Device()
     {
         string dir = Directory.CreateTempSubdirectory().FullName;
-        storage = dir + "/data";
         server = dir + "/server";
         Directory.CreateDirectory(server);
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", storage);
+        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dir + "/data");
+        storage = Application.persistentDataPath;
         Engine.Reset();
         ResourceManager.Instance = null;
         Console.SetOut(console);

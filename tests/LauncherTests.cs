@@ -110,7 +110,6 @@ public class LauncherTests
     {
         device.Serve(0);
         string[] old = { "/a.assetbundle", "/b.data", "/c.zip" };
-        Directory.CreateDirectory(device.storage);
         foreach (string f in old)
         {
             File.WriteAllText(device.storage + f, "old");
