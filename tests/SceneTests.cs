@@ -112,12 +112,12 @@ public class SceneTests
         a.StartTarCamFadeOut(1, 5, () => alphaAtTime = a.renderCamera.GetComponent<MeshFilter>().mesh.colors[0].a);
         Camera backdrop = a.mCamera.GetComponentsInChildren<Camera>()[1];
         Assert.Equal((-1f, 0, Color.white, null), (backdrop.depth, backdrop.cullingMask, backdrop.backgroundColor, backdrop.targetTexture));
-        Engine.Run(3, () => a.mCamera.GetComponentsInChildren<Camera>().Length == 1);
+        Assert.True(Engine.Run(3, () => a.mCamera.GetComponentsInChildren<Camera>().Length == 1));
         Assert.True(alphaAtTime >= 1);
 
         bool ended = false;
         a.StartCrossFadePro(a.mCamera, a.renderCamera, 0.5f, () => ended = true);
-        Engine.Run(3, () => ended);
+        Assert.True(Engine.Run(3, () => ended));
         Assert.True(a.renderCamera.GetComponent<MeshFilter>().mesh.colors[0].a <= 0);
     }
 
