@@ -56,6 +56,7 @@ public class LauncherTests
         Assert.Equal("obtain:<html>not found</html>", Device.Frame.lb_content.text);
         device.ClickOk();
         Assert.True(Engine.quit);
+        Assert.DoesNotContain("OpenURL", device.console.ToString());
     }
 
     [Fact]
@@ -138,7 +139,7 @@ public class LauncherTests
     }
 
     [Fact]
-    public void FrameShowsProgressWithTheTipAndErrorOkQuits()
+    public void FrameShowsTheProgressWithTheTip()
     {
         PlayerPrefs.SetString("GameTip", "Tip of the day");
         device.Serve(0, "a.txt=first");
@@ -146,12 +147,5 @@ public class LauncherTests
         Assert.True(Device.Frame.sd_progress.gameObject.activeSelf);
         Assert.Equal(1f, Device.Frame.sd_progress.value);
         Assert.Equal("Tip of the day", Device.Frame.lb_Tip.text);
-
-        device.Launch(("webUrl", "http://127.0.0.1:1"));
-        Assert.False(Device.Frame.sd_progress.gameObject.activeSelf);
-        Assert.Equal("Tip", Device.Frame.lb_Title.text);
-        device.ClickOk();
-        Assert.True(Engine.quit);
-        Assert.DoesNotContain("OpenURL", device.console.ToString());
     }
 }

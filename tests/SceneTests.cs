@@ -109,11 +109,11 @@ public class SceneTests
     {
         CameraPathAnimator a = Animator();
         float alphaAtTime = -1;
-        a.StartTarCamFadeOut(1, 5, () => alphaAtTime = a.renderCamera.GetComponent<MeshFilter>().mesh.colors[0].a);
+        a.StartTarCamFadeOut(1, 5, () => alphaAtTime += 1 + a.renderCamera.GetComponent<MeshFilter>().mesh.colors[0].a);
         Camera backdrop = a.mCamera.GetComponentsInChildren<Camera>()[1];
         Assert.Equal((-1f, 0, Color.white, null), (backdrop.depth, backdrop.cullingMask, backdrop.backgroundColor, backdrop.targetTexture));
         Assert.True(Engine.Run(3, () => a.mCamera.GetComponentsInChildren<Camera>().Length == 1));
-        Assert.True(alphaAtTime >= 1);
+        Assert.InRange(alphaAtTime, 1, 1.1f);
 
         bool ended = false;
         a.StartCrossFadePro(a.mCamera, a.renderCamera, 0.5f, () => ended = true);
