@@ -62,7 +62,7 @@ public class CameraPathAnimator : MonoBehaviour
         var filter = (renderCamera.gameObject.AddComponent<MeshFilter>());
         filter.mesh = mMesh;
         var render = (renderCamera.gameObject.AddComponent<MeshRenderer>());
-        render.material = new Material(Shader.Find("Unlit/Transparent Colored"));
+        render.material = mat = new Material(Shader.Find("Unlit/Transparent Colored"));
         render.material.mainTexture = mRenderTexture;
     }
 
@@ -220,6 +220,9 @@ public class CameraPathAnimator : MonoBehaviour
     void OnDestroy()
     {
         OnDamageHUD = null;
+        Destroy(mRenderTexture);
+        Destroy(mat);
+        Destroy(mMesh);
     }
 
     Color _Color

@@ -31,7 +31,7 @@ public class main : MonoBehaviour
     private string mPatchText;
 
     private WWW www;
-    private Assembly GameAssembly;
+    private Assembly GameAssembly = typeof(main).Assembly;
     private string webUrl = "http://192.168.1.94/Android";
     private string mError;
     private string str_btn_ok = "Ok";
@@ -238,10 +238,12 @@ public class main : MonoBehaviour
                         PlayerPrefs.SetInt("downPatch", num + 1);
                     } else {
                         this.GoToError("PatchUnPackError");
+                        mPatchWww.Dispose();
                         return;
                     }
                 } else {
                         this.GoToError(this.mPatchWww.error);
+                        mPatchWww.Dispose();
                         return;
                 }
                       this.Progress = (float)this.downloadPatchSize / (float)this.TotalPatchSize;

@@ -40,6 +40,12 @@ public class SceneTests
         Assert.Equal(new Vector3(-view.aspect, -1, -1), quad.vertices[0]);
         Assert.Equal(new Vector3(view.aspect, 1, -1), quad.vertices[2]);
         Assert.Equal(new Vector2(1, 0), quad.uv[0]);
+
+        RenderTexture texture = a.mCamera.targetTexture;
+        Material material = view.GetComponent<MeshRenderer>().material;
+        Object.Destroy(a.gameObject);
+        Engine.Step();
+        Assert.False(texture || material || quad);
     }
 
     [Fact]

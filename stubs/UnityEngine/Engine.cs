@@ -50,8 +50,11 @@ namespace UnityEngine
             {
                 c.Call("OnGUI");
             }
-            foreach (Object o in doomed.ToList())
+            // By index, so that what OnDestroy destroys goes in the same frame.
+            for (int i = 0; i < doomed.Count; i++)
             {
+                Object o = doomed[i];
+                o.destroyed = true;
                 if (o is GameObject g)
                 {
                     foreach (Component c in g.Family().SelectMany(x => x.components).Where(c => c.awoken))

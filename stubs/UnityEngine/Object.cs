@@ -10,6 +10,13 @@ namespace UnityEngine
     public class Object
     {
         public virtual string name { get; set; }
+        internal bool destroyed;
+
+        // As in Unity, an object is true until it has been destroyed.
+        public static implicit operator bool(Object obj)
+        {
+            return !ReferenceEquals(obj, null) && !obj.destroyed;
+        }
 
         // Copies a GameObject with its children and components; references that lead inside the copied
         // hierarchy point at the copies. Of a component: its GameObject's copy's component.
@@ -39,9 +46,13 @@ namespace UnityEngine
             return (Object)MemberwiseClone();
         }
 
+        // Destroy(null) does nothing, as in Unity.
         public static void Destroy(Object obj)
         {
-            Engine.doomed.Add(obj);
+            if (obj)
+            {
+                Engine.doomed.Add(obj);
+            }
         }
 
         public static T FindObjectOfType<T>() where T : Object
