@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Jobs 1 to 8: the launcher from its start scene, as the example loads it.
+// The launcher from its start scene, as the example loads it.
 public class LauncherTests
 {
     readonly Device device = new Device();

@@ -4,7 +4,7 @@ using System.IO.Compression;
 using UnityEngine;
 using Xunit;
 
-// Jobs 9 to 11: ResourceManager as the game's code uses it; and FileUtlis.UnZipBytes.
+// ResourceManager as the game's code uses it; and FileUtlis.UnZipBytes.
 public class ResourceTests
 {
     readonly Device device = new Device();

@@ -3,7 +3,7 @@ using DG.Tweening;
 using UnityEngine;
 using Xunit;
 
-// Jobs 12 to 18: the scene scripts as the player loop runs them; animation events come through SendMessage.
+// The scene scripts as the player loop runs them; animation events come through SendMessage.
 public class SceneTests
 {
     readonly Device device = new Device();
