@@ -67,13 +67,12 @@ public class main : MonoBehaviour
     public static int PayCol = 0;
     private void StartReadCofig()
     {
-        Screen.sleepTimeout = -1;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
         this.mStatus = main.Status.WAIT_START;
         this.mInitFrame.Init();
         TextAsset textAsset = (TextAsset)Resources.Load("PackageCofig/PackageDefine");
         UnityEngine.Debug.Log(textAsset.text);
-        object obj = Json.Deserialize(textAsset.text);
-        Dictionary<string, object> dictionary = (Dictionary<string, object>)obj;
+        Dictionary<string, object> dictionary = (Dictionary<string, object>)Json.Deserialize(textAsset.text);
         webUrl = (string)dictionary["webUrl"];       
         mPatch = (int)((long)dictionary["mPatch"]);
         mChannel = (int)((long)dictionary["mChannel"]);
@@ -202,8 +201,6 @@ public class main : MonoBehaviour
                 www.Dispose();
             }
 
-
-            string fileName = System.IO.Path.GetFileName(codePath);
            TextAsset textAsset = (TextAsset)ResourceManager.Instance.loadRes(codePath);
 
             byte[] data = System.Convert.FromBase64String(textAsset.text);
@@ -216,9 +213,9 @@ public class main : MonoBehaviour
     {  
         if (mPatchWww == null) {
             if (this.mPathWWWs.Count > 0) {
-                Dictionary<string, string> dictionary = new Dictionary<string, string>();
-                dictionary["Accept-Encoding"] = "identity";
-                this.mPatchWww = new WWW(this.mPathWWWs[0].FullPath, null, dictionary);
+                Dictionary<string, string> headers = new Dictionary<string, string>();
+                headers["Accept-Encoding"] = "identity";
+                this.mPatchWww = new WWW(this.mPathWWWs[0].FullPath, null, headers);
                 string fileName = this.mPathWWWs[0].FileName;
                 mCurPatchSize = this.mPathWWWs[0].mSize;
                 this.mPathWWWs.RemoveAt(0);
@@ -234,8 +231,8 @@ public class main : MonoBehaviour
                 this.downloadPatchSize += this.mPatchWww.size;
                 if (this.mPatchWww.error == null) {
                     if (FileUtlis.UnZipBytes(this.mPatchWww.bytes, this.mCurFileName)) {
-                        int num = PlayerPrefs.GetInt("downPatch", this.mPatch);
-                        PlayerPrefs.SetInt("downPatch", num + 1);
+                        int downPatch = PlayerPrefs.GetInt("downPatch", this.mPatch);
+                        PlayerPrefs.SetInt("downPatch", downPatch + 1);
                     } else {
                         this.GoToError("PatchUnPackError");
                         mPatchWww.Dispose();
@@ -246,16 +243,16 @@ public class main : MonoBehaviour
                         mPatchWww.Dispose();
                         return;
                 }
-                      this.Progress = (float)this.downloadPatchSize / (float)this.TotalPatchSize;
-                float downloadedMB = (float)this.downloadPatchSize / 1048576f;
-                float totalMB = (float)this.TotalPatchSize / 1048576f;
+                      this.Progress = (float)this.downloadPatchSize / this.TotalPatchSize;
+                float downloadedMB = this.downloadPatchSize / 1048576f;
+                float totalMB = this.TotalPatchSize / 1048576f;
                         this.mInitFrame.lb_FileName.text = downloadedMB.ToString("0.00") + "MB/" + totalMB.ToString("0.00") + "MB";
                 mPatchWww.Dispose();
                 mPatchWww = null;
             }else{
                 //当前Patch进度
-                float downloadedMB = (float)(this.mPatchWww.progress * this.mCurPatchSize + this.downloadPatchSize) / 1048576f;
-                float totalMB = (float)this.TotalPatchSize / 1048576f;
+                float downloadedMB = (this.mPatchWww.progress * this.mCurPatchSize + this.downloadPatchSize) / 1048576f;
+                float totalMB = this.TotalPatchSize / 1048576f;
                 this.mInitFrame.lb_FileName.text = downloadedMB.ToString("0.00") + "MB/" + totalMB.ToString("0.00") + "MB";
                 // 所有Patch进度
                 this.Progress = (this.mPatchWww.progress * this.mCurPatchSize + this.downloadPatchSize) / this.TotalPatchSize;
@@ -269,7 +266,6 @@ public class main : MonoBehaviour
     {
         this.mStatus = main.Status.EXCEPTION;
         UnityEngine.Debug.LogError(text);
-        this.mStatus = main.Status.EXCEPTION;
     }
 
     private void GoToError(string text)
@@ -293,14 +289,12 @@ public class main : MonoBehaviour
     private void UpdateStartGame()
     {
         this.mStatus = main.Status.END;
-        int num = PlayerPrefs.GetInt("downPatch", this.mPatch);
-        num = Mathf.Max(num, this.mPatch);
-        PlayerPrefs.SetInt("downPatch", num);
+        int downPatch = PlayerPrefs.GetInt("downPatch", this.mPatch);
+        downPatch = Mathf.Max(downPatch, this.mPatch);
+        PlayerPrefs.SetInt("downPatch", downPatch);
 
         Type type = GameAssembly.GetType("Game");
-        MethodInfo startMethod = null;
-
-        startMethod = type.GetMethod("StartGame");
+        MethodInfo startMethod = type.GetMethod("StartGame");
         startMethod.Invoke(null, new object[] { new object[] { mChannel, mWebPatch, this.mSelfPay, this.sceneRoot, this.TempIP, this.mPatchDic } });
 
         if (www != null)
@@ -324,12 +318,10 @@ public class main : MonoBehaviour
 
     private void UpdateGetConfig()
     {
-        string text = mPatchText;
-        UnityEngine.Debug.Log(text);
+        UnityEngine.Debug.Log(mPatchText);
         try
         {
-            object obj = Json.Deserialize(text);
-            Dictionary<string, object> dictionary = obj as Dictionary<string, object>;
+            Dictionary<string, object> dictionary = Json.Deserialize(mPatchText) as Dictionary<string, object>;
             foreach (KeyValuePair<string, object> keyValuePair in dictionary)
             {
                 if (keyValuePair.Key == "PatchSize")
@@ -347,11 +339,11 @@ public class main : MonoBehaviour
         }
         catch (Exception)
         {
-            this.GoToError("obtain:" + text);
+            this.GoToError("obtain:" + mPatchText);
             return;
         }
-        int num = PlayerPrefs.GetInt("downPatch");
-        if (mPatch >= num)
+        int downPatch = PlayerPrefs.GetInt("downPatch");
+        if (mPatch >= downPatch)
         {
             if (Directory.Exists(FileUtlis.GetStoragePath()))
             {
@@ -367,7 +359,7 @@ public class main : MonoBehaviour
                 
             }
             PlayerPrefs.SetInt("downPatch", mPatch);
-            num = mPatch;
+            downPatch = mPatch;
         }
        
         if (this.mMinPatch > mPatch)
@@ -376,23 +368,23 @@ public class main : MonoBehaviour
             return;
         }
         this.mStatus = main.Status.Patch;
-        num = Mathf.Max(num, this.mPatch);
-        if (this.mWebPatch > num)
+        downPatch = Mathf.Max(downPatch, this.mPatch);
+        if (this.mWebPatch > downPatch)
         {
             this.TotalPatchSize = 0;
             this.downloadPatchSize = 0;
-            for (int i = num + 1; i <= this.mWebPatch; i++)
+            for (int i = downPatch + 1; i <= this.mWebPatch; i++)
             {
                 Path path = new Path();
                 path.FullPath = webUrl + "/Patch" + i.ToString() + ".data";
                 path.FileName = "Patch" + i.ToString();
-                int num2 = Convert.ToInt32(this.mPatchSize["Patch" + i.ToString()]);
-                this.TotalPatchSize += num2;
-                path.mSize = num2;
+                int patchSize = Convert.ToInt32(this.mPatchSize["Patch" + i.ToString()]);
+                this.TotalPatchSize += patchSize;
+                path.mSize = patchSize;
                 this.mPathWWWs.Add(path);
             }
             this.Progress = 0f;
-            this.mInitFrame.lb_FileName.text = "0MB/" + (float)this.TotalPatchSize / 1048576f + "MB";
+            this.mInitFrame.lb_FileName.text = "0MB/" + this.TotalPatchSize / 1048576f + "MB";
         }
         this.mPathCount = this.mPathWWWs.Count;
         if (this.mPathCount > 0)

@@ -196,6 +196,11 @@ namespace UnityEngine
         public static int width = 1280, height = 720;
     }
 
+    public static class SleepTimeout
+    {
+        public const int NeverSleep = -1;
+    }
+
     public static class Input
     {
         public static Vector3 mousePosition;
