@@ -14,17 +14,17 @@ public class Begin : MonoBehaviour
     /// </summary>
     void LoadSceneUpdate()
     {
-        var wwwInstance1 = GetWWWByPath(path);
-        if (null == wwwInstance1)
+        var asset = GetWWWByPath(path);
+        if (null == asset)
         {
             // Strips the extension for Resources.Load, e.g. "scene/Update_Scene.assetbundle"
             // becomes "scene/Update_Scene". A path without '.' makes LastIndexOf return -1 and
             // Remove throw.
             string resPath = path.Remove(path.LastIndexOf('.'));
-            wwwInstance1 = Resources.Load(resPath);
+            asset = Resources.Load(resPath);
         }
 
-        UnityEngine.GameObject.Instantiate(wwwInstance1);
+        UnityEngine.GameObject.Instantiate(asset);
 
         GameObject.Destroy(this.gameObject);//删除Begin节点
     }
@@ -42,10 +42,10 @@ public class Begin : MonoBehaviour
         {   
             UnityEngine.Object asset = null;
             byte[] buffValue = File.ReadAllBytes(pathPersist);
-            AssetBundle wwwInstance = AssetBundle.LoadFromMemory(buffValue);//加载资源
-            asset = wwwInstance.mainAsset;
+            AssetBundle bundle = AssetBundle.LoadFromMemory(buffValue);//加载资源
+            asset = bundle.mainAsset;
             // Unload(false) frees the bundle but keeps the loaded mainAsset alive for the caller.
-            wwwInstance.Unload(false);
+            bundle.Unload(false);
             return asset;
         }
         return null;

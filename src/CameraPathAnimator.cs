@@ -66,7 +66,7 @@ public class CameraPathAnimator : MonoBehaviour
         render.material.mainTexture = mRenderTexture;
     }
 
-    private void CreatCamera()
+    private void CreateMesh()
     {
         mMesh = new Mesh();
         OnFill();
@@ -116,7 +116,7 @@ public class CameraPathAnimator : MonoBehaviour
 
     void Start()
     {
-        CreatCamera();
+        CreateMesh();
         isFinished = false;
     }
 

@@ -6,15 +6,14 @@ public class FileUtlis
 {
 	public static string GetStoragePath()
 	{
-		string persistentDataPath = Application.persistentDataPath;
-		return persistentDataPath;
+		return Application.persistentDataPath;
 	}
 
 	public static bool UnZipBytes(byte[] bytes, string fileName)
 	{
 		string storagePath = FileUtlis.GetStoragePath();
-		string text = storagePath + "/" + fileName + ".zip";
-		File.WriteAllBytes(text, bytes);
-		return lzip.decompress_File(text, storagePath + "/", new int[1], null) == 1;
+		string zipPath = storagePath + "/" + fileName + ".zip";
+		File.WriteAllBytes(zipPath, bytes);
+		return lzip.decompress_File(zipPath, storagePath + "/", new int[1], null) == 1;
 	}
 }

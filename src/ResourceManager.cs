@@ -77,14 +77,14 @@ public class ResourceManager
         //一次回调多个资源请求
         foreach (ResourceManager.CallBackParam i in this.mBuff)
         {
-            UnityEngine.Object @object = null;
-            if (this.mAssets.TryGetValue(i.mPath, out @object))
+            UnityEngine.Object asset = null;
+            if (this.mAssets.TryGetValue(i.mPath, out asset))
             {
                
                 this.mTemp.Add(i);
                 if (i.mCallBack != null)
                 {
-                    i.mCallBack(@object, null, i.param);
+                    i.mCallBack(asset, null, i.param);
                 }
             }
         }
@@ -142,12 +142,12 @@ public class ResourceManager
         {
             try
             {
-                string text = path.Remove(path.LastIndexOf('.'));
-                asset = Resources.Load(text);
+                string resPath = path.Remove(path.LastIndexOf('.'));
+                asset = Resources.Load(resPath);
                 this.mAssets[path] = asset;
                 if (null == asset)
                 {
-                    UnityEngine.Debug.LogError(text + "does not exsit");
+                    UnityEngine.Debug.LogError(resPath + "does not exsit");
                 }
             }
             catch (Exception ex)
@@ -196,10 +196,10 @@ public class ResourceManager
         }
         if (loadNow)
         {
-            UnityEngine.Object @object = this.loadRes(path);
+            UnityEngine.Object asset = this.loadRes(path);
             if (callBack != null)
             {
-                callBack(@object, string.Empty, param);
+                callBack(asset, string.Empty, param);
             }
         }
         else
